@@ -78,13 +78,6 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 	{
 		_role = role;
 	}
-	/// <summary>
-	/// With HitboxYOffset at half of HitboxHeight (0.9 = 1.8 / 2), the capsule spans from the
-	/// origin up to 1.8.
-	/// </summary>
-	[Export] public float HitboxRadius = 0.4f;
-	[Export] public float HitboxHeight = 1.8f;
-	[Export] public float HitboxYOffset = 0.9f;
 
 	// ── Animation sync ──────────────────────────────────────────────────────
 	public float aim_pitch = 0f;

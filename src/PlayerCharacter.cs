@@ -34,6 +34,9 @@ public partial class PlayerCharacter : CharacterBody3D, IDamageable, IWeaponBear
 	private int _processStartupWarmupFrames = 4;
 
 	private readonly AimAssistSystem _aimAssistSystem = new();
+	private Camera3D _camera;
+	// Radians per second at full right-stick deflection.
+	private const float ControllerLookSpeed = 3.0f;
 
 	[Export] public int movement_state { get; set; } = 3;
 	[Export] public float current_capsule_height { get; set; } = 1.8f;
@@ -94,6 +97,25 @@ public partial class PlayerCharacter : CharacterBody3D, IDamageable, IWeaponBear
 
 	// Preloaded resources
 	private static readonly Shader _fpv_drone_static_shader = GD.Load<Shader>("res://src/shaders/fpv_drone_static.gdshader");
+
+	public override void _Ready()
+	{
+		_camera = GetViewport().GetCamera3D();
+		_aimAssistSystem.Initialize(_camera, this);
+	}
+
+	public override void _PhysicsProcess(double delta)
+	{
+		if (_camera == null || !InputDeviceTracker.IsController || GameplayInputGate.IsBlocked)
+			return;
+
+		Vector2 look = Input.GetVector("look_left", "look_right", "look_up", "look_down");
+		look = _aimAssistSystem.ProcessLookDelta(look, (float)delta, Input.IsActionPressed("aim"));
+		RotateY(-look.X * ControllerLookSpeed * (float)delta);
+		Vector3 cameraRotation = _camera.Rotation;
+		cameraRotation.X = Mathf.Clamp(cameraRotation.X - look.Y * ControllerLookSpeed * (float)delta, -Mathf.DegToRad(89f), Mathf.DegToRad(89f));
+		_camera.Rotation = cameraRotation;
+	}
 
 	/// <summary>
 	/// CollisionLayer and CollisionMask are uint to match the bit-mask type PhysicsBody3D uses for

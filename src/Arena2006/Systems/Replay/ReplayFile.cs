@@ -166,7 +166,7 @@ public static class ReplayFile
                 // and a missing name read back alike.
                 player.Name = $"Player_{player.PeerId}";
             }
-            player.TeamId = file.Get8();
+            player.TeamId = (sbyte)file.Get8();
             header.Players.Add(player);
         }
 
@@ -549,7 +549,7 @@ public static class ReplayFile
         {
             case ReplayEventType.PeerJoin:
                 frame.PeerId = (int)file.Get32();
-                frame.TeamId = file.Get8();
+                frame.TeamId = (sbyte)file.Get8();
                 frame.Name = ReadString8(file);
                 break;
                 

@@ -1,0 +1,5 @@
+namespace Arena2006.Combat;
+
+public class CombatTimerState
+{
+}

@@ -1,0 +1,7 @@
+namespace Arena2006.Entities.Player;
+
+public enum CharacterPhase
+{
+    Grounded,
+    Airborne,
+}

@@ -1,0 +1,5 @@
+namespace Arena2006.Entities.Weapons;
+
+public class RangedWeapon
+{
+}

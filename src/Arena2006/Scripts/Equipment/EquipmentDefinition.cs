@@ -1,0 +1,7 @@
+using Godot;
+
+namespace Arena2006.Scripts.Equipment;
+
+public partial class EquipmentDefinition : Resource
+{
+}

@@ -1,0 +1,8 @@
+namespace Arena2006.Systems.Matches;
+
+public enum GameModePhaseType : byte
+{
+    None,
+    Preparation,
+    Active,
+}

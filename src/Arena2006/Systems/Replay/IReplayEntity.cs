@@ -1,0 +1,5 @@
+namespace Arena2006.Systems.Replay;
+
+public interface IReplayEntity
+{
+}

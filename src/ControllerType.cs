@@ -1,0 +1,7 @@
+public enum ControllerType
+{
+    Unknown,
+    Xbox,
+    PlayStation,
+    Switch,
+}

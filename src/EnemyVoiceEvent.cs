@@ -1,0 +1,10 @@
+public enum EnemyVoiceEvent
+{
+    Contact,
+    FirstShot,
+    LostSight,
+    Reload,
+    Hurt,
+    Death,
+    Idle,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Base of the game modes GameModeManager can run.
+/// </summary>
+public class GameMode
+{
+    public TeamStructure TeamStructure { get; protected set; }
+}

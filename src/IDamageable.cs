@@ -1,0 +1,9 @@
+/// <summary>
+/// Anything weapons can hurt: players and enemies.
+/// </summary>
+public interface IDamageable
+{
+    bool IsDead { get; }
+
+    void ApplyDamage(int amount, long instigatorPeerId, WeaponType weaponType);
+}

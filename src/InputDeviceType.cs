@@ -1,0 +1,8 @@
+/// <summary>
+/// KeyboardMouse comes first, so the tracker starts on keyboard and mouse.
+/// </summary>
+public enum InputDeviceType
+{
+    KeyboardMouse,
+    Controller,
+}

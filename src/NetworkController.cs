@@ -1,0 +1,9 @@
+using Godot;
+
+/// <summary>
+/// Autoload at /root/NetworkController.
+/// </summary>
+public partial class NetworkController : Node
+{
+    public bool IsServer => Multiplayer.IsServer();
+}

@@ -1,0 +1,4 @@
+public class SurvivalWave
+{
+    public SurvivalWaveContext Ctx { get; } = new();
+}

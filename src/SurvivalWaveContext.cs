@@ -1,0 +1,5 @@
+public class SurvivalWaveContext
+{
+    /// <summary>Null until the wave has entered a phase.</summary>
+    public SurvivalPhase SurvivalPhase { get; set; }
+}

@@ -1,0 +1,5 @@
+public enum TeamStructure
+{
+    FreeForAll,
+    Teams,
+}

@@ -1,0 +1,8 @@
+public enum WeaponType
+{
+    None,
+    Pistol,
+    Rifle,
+    Smg,
+    Shotgun,
+}
