@@ -109,11 +109,12 @@ public partial class PlayerCharacter : CharacterBody3D, IDamageable, IWeaponBear
 		if (_camera == null || !InputDeviceTracker.IsController || GameplayInputGate.IsBlocked)
 			return;
 
-		Vector2 look = Input.GetVector("look_left", "look_right", "look_up", "look_down");
+		// The look delta is in rotation terms, as the assist's pull works: +X turns left, +Y pitches up.
+		Vector2 look = -Input.GetVector("look_left", "look_right", "look_up", "look_down");
 		look = _aimAssistSystem.ProcessLookDelta(look, (float)delta, Input.IsActionPressed("aim"));
-		RotateY(-look.X * ControllerLookSpeed * (float)delta);
+		RotateY(look.X * ControllerLookSpeed * (float)delta);
 		Vector3 cameraRotation = _camera.Rotation;
-		cameraRotation.X = Mathf.Clamp(cameraRotation.X - look.Y * ControllerLookSpeed * (float)delta, -Mathf.DegToRad(89f), Mathf.DegToRad(89f));
+		cameraRotation.X = Mathf.Clamp(cameraRotation.X + look.Y * ControllerLookSpeed * (float)delta, -Mathf.DegToRad(89f), Mathf.DegToRad(89f));
 		_camera.Rotation = cameraRotation;
 	}
 
