@@ -25,16 +25,7 @@ public class AimAssistTests
 
     static GruntEnemy Grunt(SceneTree tree, float x, float z)
     {
-        var grunt = new GruntEnemy { Position = new Vector3(x, 0, z) };
-        var model = new MeshInstance3D { Name = "Model" };
-        var gruntModel = new Node3D { Name = "GruntModel" };
-        var rig = new Node3D { Name = "Rig" };
-        rig.AddChild(new Skeleton3D { Name = "Skeleton3D" });
-        gruntModel.AddChild(new AnimationPlayer { Name = "AnimationPlayer" });
-        gruntModel.AddChild(rig);
-        model.AddChild(new MeshInstance3D { Name = "CharacterMesh0" });
-        model.AddChild(gruntModel);
-        grunt.AddChild(model);
+        var grunt = TestScenes.Grunt(new Vector3(x, 0, z));
         tree.Root.AddChild(grunt);
         return grunt;
     }
