@@ -138,9 +138,25 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 	private MeshInstance3D[] _debugSpherePair = System.Array.Empty<MeshInstance3D>();
 	private bool _editorGoingToB = true;
 	private bool _defaultUseWeapons = true;
+	// Bark key -> time (s) before which that bark stays silent.
+	private readonly System.Collections.Generic.Dictionary<string, float> _voiceCooldownUntil = new();
 
 	public override void _Ready()
 	{
+		ValidateNodes();
+		_weaponInventory = GetNodeOrNull<WeaponInventory>(nameof(WeaponInventory));
+		_weaponController = GetNodeOrNull<RangedWeaponController>(nameof(RangedWeaponController));
+		_weaponView = GetNodeOrNull<WeaponView>(nameof(WeaponView));
+		_movementController = new MovementController();
+		InitializeBodyMaterial();
+		SetGruntColor();
+		InitializeVoiceComponent();
+		CapturePacifyDefaults();
+		SpawnEnabledChanged += OnSpawnEnabledChanged;
+		DamageApplied += OnDamageApplied;
+		Died += OnDeath;
+		Revived += Revive;
+
 		// Viewmodel subtree visibility fights owning-client bypass / player presentation logic.
 		if (gruntPresentationSuppressed)
 		{
@@ -185,6 +201,7 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 			MaxPolyphony = 1,
 			Name = "Voice"
 		};
+		AddChild(_voice);
 
 		ResetTargetEngagementState();
 
@@ -195,6 +212,7 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 	{
 		if (!voiceEnabled)
 			return;
+		_voiceCooldownUntil.Clear();
 	}
 
 	private void ResetTargetEngagementState()
@@ -229,7 +247,11 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 
     private async Task PlayHurtVoiceDeferred()
     {
-		return;
+		// Plays after the damage call has returned, on the frame loop.
+		await Task.Yield();
+		var paths = GruntVoiceClipPaths[EnemyVoiceEvent.Hurt];
+		_voice!.Stream = GD.Load<AudioStream>(paths[GD.Randi() % paths.Length]);
+		_voice.Play();
     }
 
     private void TryPlayFirstShotVoice()
@@ -245,7 +267,14 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 		float spokenSensitivity,
 		float replaySensitivity)
     {
-		return false;
+		var now = Time.GetTicksMsec() / 1000f;
+		if (options.Count == 0 || (_voiceCooldownUntil.TryGetValue(barkKey, out var until) && now < until))
+			return false;
+
+		_voiceCooldownUntil[barkKey] = now + cooldownSec;
+		_voice!.Stream = options[(int)(GD.Randi() % options.Count)];
+		_voice.Play();
+		return true;
     }
 
     private void CapturePacifyDefaults()
@@ -323,9 +352,9 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 		float speed = limited ? 3 : 6;
 		bool notStrafe = Mathf.Abs(moveInput.Y) > Mathf.Abs(moveInput.X);
 
-		// !notStrafe holds when |Y| <= |X|. Any input with X at least as large as Y therefore
-		// takes the first branch, and the strafe branches are reached only when |Y| > |X|.
-		if (Mathf.Abs(moveInput.Y - 1) < 0.1f || !notStrafe)
+		// Forward sprints only while it outweighs sideways input; sideways input strafes and no
+		// input leaves the clip empty.
+		if (Mathf.Abs(moveInput.Y - 1) < 0.1f && notStrafe)
 		{
 			anim = "sprint";
 		}
@@ -795,11 +824,18 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 
 	private void FindWeaponViewModel(Node node)
 	{
+		foreach (var child in node.GetChildren())
+		{
+			if (child is Node3D view && IsWeaponViewModelNode(child.Name))
+				view.Visible = false;
+			else
+				FindWeaponViewModel(child);
+		}
 	}
 
 	private static bool IsWeaponViewModelNode(string name)
 	{
-		return false;
+		return name.Contains("ViewModel", StringComparison.OrdinalIgnoreCase) || name.StartsWith(nameof(WeaponView));
 	}
 
 	private float GetWeaponEngageRange()
@@ -842,10 +878,14 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 
 	private void DropWeaponBeforeDeath()
 	{
+		if (_weaponInventory != null)
+			_weaponInventory.EquippedWeapon = WeaponType.None;
 	}
 
 	private void StopWeaponActivity()
 	{
+		_weaponController?.ReleaseFire();
+		ClearAIInput();
 	}
 
 	private void OnSpawnEnabledChanged()
@@ -986,7 +1026,7 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 		}
 
 		ZetaStateTicker.Play(this);
-		CallDeferred(MethodName.ApplyServerDeathEffectsDeferred);
+		CallDeferred(MethodName.ResetRuntimeState);
 	}
 
 	/// <summary>Returns the grunt's character basis, mirroring Player.GetCharacterBasis().</summary>

@@ -66,7 +66,7 @@ public sealed partial class Array<T> : IList<T>
 
 public sealed partial class Dictionary : IEnumerable<KeyValuePair<Variant, Variant>>
 {
-    private readonly Dictionary<object, KeyValuePair<Variant, Variant>> _items = new();
+    private readonly System.Collections.Generic.Dictionary<object, KeyValuePair<Variant, Variant>> _items = new();
 
     public int Count => _items.Count;
 
@@ -87,7 +87,7 @@ public sealed partial class Dictionary : IEnumerable<KeyValuePair<Variant, Varia
 
 public sealed partial class Dictionary<TKey, TValue> : IDictionary<TKey, TValue>
 {
-    private readonly Dictionary<TKey, TValue> _items = new();
+    private readonly System.Collections.Generic.Dictionary<TKey, TValue> _items = new();
 
     public TValue this[TKey key]
     {

@@ -1,3 +1,4 @@
+using Arena2006.Entities.Weapons;
 using Godot;
 
 // Builds nodes as the game's scenes would, for the tests.
@@ -7,6 +8,7 @@ static class TestScenes
     {
         var tree = EngineHost.CreateTree(new Vector2(1920, 1080));
         tree.CurrentScene = tree.Root;
+        tree.SetEditedSceneRoot(null); // the game runs, not the editor
         return tree;
     }
 
@@ -30,6 +32,7 @@ static class TestScenes
         model.AddChild(mesh);
         model.AddChild(gruntModel);
         grunt.AddChild(model);
+        grunt.AddChild(new WeaponInventory { Name = "WeaponInventory" });
         return grunt;
     }
 }
