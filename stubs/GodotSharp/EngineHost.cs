@@ -6,8 +6,13 @@ namespace Godot;
 
 public static class EngineHost
 {
-    // Host hook: the engine creates the SceneTree with its root window of the given size.
-    public static SceneTree CreateTree(Vector2 windowSize) => new(windowSize);
+    // Host hook: the engine starts the game (not the editor) with a SceneTree whose root window has
+    // the given size.
+    public static SceneTree CreateTree(Vector2 windowSize)
+    {
+        Engine.EditorHint = false;
+        return new(windowSize);
+    }
 
     // Host hook: one frame of the main loop (physics, process, tweens, deferred calls, drawing, frees).
     public static void Step(this SceneTree tree, double delta) => tree.Step(delta);

@@ -125,22 +125,15 @@ public class GruntEnemyTests
         var inventory = grunt.GetNode<WeaponInventory>("WeaponInventory");
         inventory.EquippedWeapon = WeaponType.Rifle;
         grunt.SetSpawnEnabled(true);
-        void Frames()
-        {
-            tree.Step(0.05);
-            Thread.Sleep(350);
-            for (int i = 0; i < 3; i++)
-                tree.Step(0.05);
-        }
-
         grunt.ApplyDamage(100, 2, WeaponType.Rifle);
-        Frames();
+        TestScenes.StepUntil(tree, () => !grunt.IsPhysicsProcessing());
         Assert.False(grunt.IsPhysicsProcessing());
         Assert.Equal(WeaponType.None, inventory.EquippedWeapon);
         Assert.True(inventory.ReloadsInhibited);
 
         grunt.Revive(new Vector3(4, 0, 2));
-        Frames();
+        // Longer than the death effects' 300 ms, which a revive must not start again.
+        TestScenes.StepUntil(tree, () => false);
         Assert.False(grunt.IsDead);
         Assert.True(grunt.IsProcessing() && grunt.IsPhysicsProcessing());
         Assert.Equal(100f, grunt.Health);

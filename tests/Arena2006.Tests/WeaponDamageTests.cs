@@ -51,8 +51,7 @@ public class WeaponDamageTests
         Assert.True(skeleton.GetBonePoseRotation(shoulder).IsEqualApprox(Quaternion.Identity));
         Assert.False(skeleton.GetNode<PhysicalBone3D>("Physical Bone Pelvis").Freeze);
         Assert.True(grunt.IsPhysicsProcessing());
-        Thread.Sleep(350);
-        tree.Step(0.05);
+        TestScenes.StepUntil(tree, () => !grunt.IsPhysicsProcessing());
         Assert.False(grunt.IsPhysicsProcessing());
         Assert.Equal(0u, grunt.CollisionLayer);
         Assert.False(Hit(hitbox, 60, out kill));
