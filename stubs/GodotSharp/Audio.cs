@@ -28,5 +28,4 @@ public partial class AudioStreamPlayer3D : Node3D
 
     public void Stop() => Playing = false;
 
-    public bool IsPlaying() => Playing;
 }

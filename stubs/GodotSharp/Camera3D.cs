@@ -8,8 +8,6 @@ public partial class Camera3D : Node3D
 
     public float Near { get; set; } = 0.05f;
 
-    public float Far { get; set; } = 4000f;
-
     public bool Current { get; set; }
 
     public Vector2 UnprojectPosition(Vector3 worldPoint)

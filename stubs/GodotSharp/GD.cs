@@ -9,23 +9,13 @@ namespace Godot;
 
 public static partial class GD
 {
-    private static Random _random = new();
+    private static readonly Random _random = new();
 
     public static void Print(string what) => Console.WriteLine(what);
 
-    public static void Print(params object[] what) => Console.WriteLine(string.Concat(what));
-
-    public static void PrintErr(params object[] what) => Console.Error.WriteLine(string.Concat(what));
-
     public static void PushError(string message) => Console.Error.WriteLine("ERROR: " + message);
 
-    public static void PushWarning(string message) => Console.Error.WriteLine("WARNING: " + message);
-
-    public static void Seed(ulong seed) => _random = new Random((int)seed);
-
     public static uint Randi() => (uint)_random.NextInt64(0, 1L << 32);
-
-    public static float Randf() => _random.NextSingle();
 
     public static double RandRange(double from, double to) => from + _random.NextDouble() * (to - from);
 

@@ -35,8 +35,6 @@ namespace Godot
 
         public virtual void _Notification(int what) { }
 
-        public void Notification(int what) => _Notification(what);
-
         protected internal virtual void SaveGodotObjectData(Bridge.GodotSerializationInfo info) { }
 
         public bool HasMeta(StringName name) => _meta.ContainsKey(name);

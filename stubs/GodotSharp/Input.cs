@@ -61,8 +61,6 @@ public static partial class InputMap
     public static void AddAction(StringName action, float deadzone = 0.5f) => _actions.Add(action);
 
     public static bool HasAction(StringName action) => _actions.Contains(action);
-
-    public static void EraseAction(StringName action) => _actions.Remove(action);
 }
 
 public static partial class DisplayServer

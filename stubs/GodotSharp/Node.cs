@@ -37,10 +37,7 @@ public partial class Node : GodotObject
     private bool _physicsProcessing;
     private int _multiplayerAuthority = 1;
 
-    public event Action Ready;
-    public event Action TreeEntered;
     public event Action TreeExiting;
-    public event Action TreeExited;
 
     public StringName Name
     {
@@ -69,8 +66,6 @@ public partial class Node : GodotObject
     public SceneTree GetTree() => _tree;
 
     public bool IsInsideTree() => _tree != null;
-
-    public bool IsNodeReady() => _isReady;
 
     public Node GetParent() => _parent;
 
@@ -133,13 +128,7 @@ public partial class Node : GodotObject
     public T GetNode<T>(NodePath path) where T : class
         => GetNodeOrNull<Node>(path) as T ?? throw new InvalidOperationException($"Node not found: \"{path}\" (relative to \"{Name}\").");
 
-    public Node GetNode(NodePath path) => GetNode<Node>(path);
-
     public T GetNodeOrNull<T>(NodePath path) where T : class => Resolve(path) as T;
-
-    public Node GetNodeOrNull(NodePath path) => Resolve(path);
-
-    public bool HasNode(NodePath path) => Resolve(path) != null;
 
     private Node Resolve(string path)
     {
@@ -168,8 +157,6 @@ public partial class Node : GodotObject
     }
 
     public void AddToGroup(StringName group, bool persistent = false) => _groups.Add(group);
-
-    public void RemoveFromGroup(StringName group) => _groups.Remove(group);
 
     public bool IsInGroup(StringName group) => _groups.Contains((string)group);
 
@@ -229,7 +216,7 @@ public partial class Node : GodotObject
 
     internal void PropagateNotification(int what)
     {
-        Notification(what);
+        _Notification(what);
         foreach (var child in _children.ToArray())
             child.PropagateNotification(what);
     }
@@ -244,7 +231,6 @@ public partial class Node : GodotObject
     {
         _tree = tree;
         _EnterTree();
-        TreeEntered?.Invoke();
         foreach (var child in _children.ToArray())
             child.PropagateEnterTree(tree);
     }
@@ -260,7 +246,6 @@ public partial class Node : GodotObject
         _physicsProcessing |= Overrides(nameof(_PhysicsProcess));
         _isReady = true;
         _Ready();
-        Ready?.Invoke();
     }
 
     internal void ExitTree()
@@ -270,7 +255,6 @@ public partial class Node : GodotObject
             child.ExitTree();
         _ExitTree();
         _tree = null;
-        TreeExited?.Invoke();
     }
 
     internal bool Overrides(string method)

@@ -49,15 +49,7 @@ public partial class Node3D : Node
         set => _visible = value;
     }
 
-    public void Show() => Visible = true;
-
-    public void Hide() => Visible = false;
-
-    public bool IsVisibleInTree() => Visible && (GetParent() is not Node3D parent || parent.IsVisibleInTree());
-
     public void RotateY(float angle) => Basis = new Basis(Vector3.Up, angle) * Basis;
-
-    public void RotateObjectLocal(Vector3 axis, float angle) => Basis = Basis * new Basis(axis, angle);
 
     public World3D GetWorld3D() => GetViewport()?.World3D;
 

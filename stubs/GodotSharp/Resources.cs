@@ -74,8 +74,6 @@ public partial class Curve3D : Resource
 {
     private readonly List<Vector3> _points = new();
 
-    public int PointCount => _points.Count;
-
     // Handles are accepted but not used: the baked curve is the polyline through the points.
     public void AddPoint(Vector3 position, Vector3 @in = default, Vector3 @out = default, int index = -1)
     {

@@ -147,8 +147,6 @@ public partial class Tween : RefCounted
     public MethodTweener TweenMethod(Callable method, Variant from, Variant to, double duration)
         => Append(new MethodTweener(method, from, to, duration));
 
-    public bool IsRunning() => _tweeners.Any(t => _elapsed < t.Start + t.Delay + t.Duration) || _elapsed == 0;
-
     private T Append<T>(T tweener) where T : Tweener
     {
         var previous = _tweeners.LastOrDefault();

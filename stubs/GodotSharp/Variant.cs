@@ -90,21 +90,9 @@ public readonly partial struct Variant
 
     public int AsInt32() => As<int>();
 
-    public long AsInt64() => As<long>();
-
-    public float AsSingle() => As<float>();
-
     public double AsDouble() => As<double>();
 
     public string AsString() => _value?.ToString() ?? string.Empty;
-
-    public StringName AsStringName() => As<StringName>();
-
-    public Vector2 AsVector2() => As<Vector2>();
-
-    public Vector3 AsVector3() => As<Vector3>();
-
-    public Quaternion AsQuaternion() => As<Quaternion>();
 
     public Color AsColor() => As<Color>();
 
@@ -115,10 +103,6 @@ public readonly partial struct Variant
     public override string ToString() => AsString();
 
     public static explicit operator int(Variant from) => from.AsInt32();
-
-    public static explicit operator bool(Variant from) => from.AsBool();
-
-    public static explicit operator float(Variant from) => from.AsSingle();
 
     public static implicit operator Variant(bool from) => new(from);
 

@@ -26,7 +26,7 @@ public class GruntEnemyTests
         var (grunt, viewModel) = (TestScenes.Grunt(), new Node3D { Name = "RifleViewModel" });
         var controller = new RangedWeaponController { Name = "RangedWeaponController", UseWeapons = false };
         grunt.AddChild(controller);
-        grunt.GetNode("Model").AddChild(viewModel);
+        grunt.GetNode<Node>("Model").AddChild(viewModel);
         typeof(BaseEnemy).GetField("gruntPresentationSuppressed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(grunt, true);
         var mesh = grunt.GetNode<MeshInstance3D>("Model/CharacterMesh0");
         var shared = mesh.GetSurfaceOverrideMaterial(0);
