@@ -5,6 +5,4 @@ public enum Error
 {
     Ok = 0,
     Failed = 1,
-    FileNotFound = 7,
-    FileCantOpen = 12,
 }

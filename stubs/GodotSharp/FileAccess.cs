@@ -5,7 +5,7 @@ using System.IO;
 
 namespace Godot;
 
-public partial class FileAccess : RefCounted, IDisposable
+public partial class FileAccess : RefCounted
 {
     public enum ModeFlags
     {
@@ -15,19 +15,15 @@ public partial class FileAccess : RefCounted, IDisposable
         WriteRead = 7,
     }
 
-    private static Error _openError;
     private FileStream _stream;
 
-    // Null when the file can't be opened; GetOpenError tells why.
+    // Null when the file can't be opened.
     public static FileAccess Open(string path, ModeFlags flags)
     {
         string file = ProjectSettings.GlobalizePath(path);
         bool existing = flags == ModeFlags.Read || flags == ModeFlags.ReadWrite;
         if (existing && !File.Exists(file))
-        {
-            _openError = Error.FileNotFound;
             return null;
-        }
         var access = flags switch
         {
             ModeFlags.Read => System.IO.FileAccess.Read,
@@ -36,18 +32,13 @@ public partial class FileAccess : RefCounted, IDisposable
         };
         try
         {
-            var stream = new FileStream(file, existing ? FileMode.Open : FileMode.Create, access, FileShare.ReadWrite);
-            _openError = Error.Ok;
-            return new FileAccess { _stream = stream };
+            return new FileAccess { _stream = new FileStream(file, existing ? FileMode.Open : FileMode.Create, access, FileShare.ReadWrite) };
         }
         catch (Exception e) when (e is IOException or UnauthorizedAccessException)
         {
-            _openError = Error.FileCantOpen;
             return null;
         }
     }
-
-    public static Error GetOpenError() => _openError;
 
     public bool Store32(uint value) => Write(Ordered(BitConverter.GetBytes(value)));
 
@@ -76,14 +67,8 @@ public partial class FileAccess : RefCounted, IDisposable
 
     public void Seek(ulong position) => _stream.Position = (long)position;
 
-    public void Close()
-    {
-        _stream?.Dispose();
-        _stream = null;
-    }
-
     // Disposing closes the file.
-    public new void Dispose() => Close();
+    protected override void Dispose(bool disposing) => _stream?.Dispose();
 
     private bool Write(byte[] bytes)
     {

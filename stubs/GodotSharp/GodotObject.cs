@@ -31,7 +31,9 @@ namespace Godot
 
         public virtual void Free() => IsFreed = true;
 
-        public void Dispose() { }
+        public void Dispose() => Dispose(true);
+
+        protected virtual void Dispose(bool disposing) { }
 
         public virtual void _Notification(int what) { }
 
@@ -41,7 +43,6 @@ namespace Godot
 
         public Variant GetMeta(StringName name, Variant @default = default) => _meta.TryGetValue(name, out var value) ? value : @default;
 
-        public void SetMeta(StringName name, Variant value) => _meta[name] = value;
 
         public bool HasMethod(StringName method) => GetType().GetMethods(InstanceMembers).Any(m => m.Name == method);
 

@@ -21,12 +21,8 @@ public partial class CharacterBody3D : PhysicsBody3D
 
 public partial class PhysicalBone3D : PhysicsBody3D
 {
-    internal bool Simulating;
-
     // Not in GodotSharp 4.4.1; served as the code calls it.
     public bool Freeze { get; set; } = true;
-
-    public bool IsSimulatingPhysics() => Simulating;
 }
 
 public partial class PhysicalBoneSimulator3D : Node3D

@@ -1,7 +1,6 @@
 // Stand-in for the Godot engine, not the real GodotSharp: Skeleton3D, bones by name with pose rotations.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Godot;
 
@@ -19,8 +18,6 @@ public partial class Skeleton3D : Node3D
 
     public int FindBone(string name) => _boneNames.IndexOf(name);
 
-    public int GetBoneCount() => _boneNames.Count;
-
     // A missing bone (index -1) or an out-of-range index is ignored, as the engine does after its error.
     public Quaternion GetBonePoseRotation(int boneIdx)
         => boneIdx >= 0 && boneIdx < _poseRotations.Count ? _poseRotations[boneIdx] : Quaternion.Identity;
@@ -31,23 +28,10 @@ public partial class Skeleton3D : Node3D
             _poseRotations[boneIdx] = rotation;
     }
 
+    // No physics engine: the bones' simulation is not modelled.
     [Obsolete("This method is deprecated.")]
-    public void PhysicalBonesStartSimulation(Collections.Array<StringName> bones = null)
-    {
-        // An empty list simulates every physical bone; otherwise the named ones.
-        foreach (var bone in PhysicalBones())
-        {
-            if (bones == null || bones.Count == 0 || bones.Any(b => b == bone.Name))
-                bone.Simulating = true;
-        }
-    }
+    public void PhysicalBonesStartSimulation(Collections.Array<StringName> bones = null) { }
 
     [Obsolete("This method is deprecated.")]
-    public void PhysicalBonesStopSimulation()
-    {
-        foreach (var bone in PhysicalBones())
-            bone.Simulating = false;
-    }
-
-    private IEnumerable<PhysicalBone3D> PhysicalBones() => SelfAndDescendants().OfType<PhysicalBone3D>();
+    public void PhysicalBonesStopSimulation() { }
 }
