@@ -40,6 +40,8 @@ public partial class DamageDirectionOverlay : Control
     {
         using var _ = SpikeProfiler.MeasureProcess("DamageDirectionOverlay._Process");
         _matchViewportSize();
+        // A redraw after the last indicator expires clears its arcs from the screen.
+        var hadIndicators = _indicators.Count > 0;
         // Walking backwards lets RemoveAt run without skipping the next entry.
         for (var i = _indicators.Count - 1; i >= 0; i--)
         {
@@ -56,7 +58,7 @@ public partial class DamageDirectionOverlay : Control
             }
         }
 
-        if (_indicators.Count > 0)
+        if (hadIndicators)
         {
             QueueRedraw();
         }

@@ -81,6 +81,12 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 
 	// ── Animation sync ──────────────────────────────────────────────────────
 	public float aim_pitch = 0f;
+	private Quaternion _spineStep0 = Quaternion.Identity;
+	private Quaternion _spineStep1 = Quaternion.Identity;
+	private Quaternion _spineStep2 = Quaternion.Identity;
+	private Quaternion _spineStep3 = Quaternion.Identity;
+	private Quaternion _spineStep4 = Quaternion.Identity;
+	private Quaternion _spineStep5 = Quaternion.Identity;
 
 	// ── Enemy-specific Runtime nodes ────────────────────────────────────────
 	private MeshInstance3D? _mesh;
@@ -329,16 +335,9 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
     		return;
     	}
 
-		Quaternion spineStep0 = Quaternion.Identity;
-		Quaternion spineStep1 = Quaternion.Identity;
-		Quaternion spineStep2 = Quaternion.Identity;
-		Quaternion spineStep3 = Quaternion.Identity;
-		Quaternion spineStep4 = Quaternion.Identity;
-		Quaternion spineStep5 = Quaternion.Identity;
-
-		// Pitch is read as degrees (DegToRad inside). The six steps are fresh Identity locals each
-		// tick, so the held pose depends only on aim_pitch and never on last frame's pose.
-		DriveSpineLook(aim_pitch, ref spineStep0, ref spineStep1, ref spineStep2, ref spineStep3, ref spineStep4, ref spineStep5);
+		// Pitch is read as degrees (DegToRad inside). The six steps are kept between ticks, so
+		// the pose eases toward aim_pitch over frames.
+		DriveSpineLook(aim_pitch, ref _spineStep0, ref _spineStep1, ref _spineStep2, ref _spineStep3, ref _spineStep4, ref _spineStep5);
 
 		var input = _movementController?.StateProxy();
 
@@ -409,15 +408,14 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 		Vector3 a0 = new(pitch * 0.75f, 0f, 0f);
 		Vector3 a1 = new(pitch * 0.15f, 0f, 0f);
 		Vector3 a2 = new(pitch * 0.15f, 0f, 0f);
-		// Bones 3 and 4 roll about Z only, at a fifth of pitch. Pitch 10 gives 2 degrees before
-		// the 0.2 Slerp and 0.4 degrees after it.
+		// Bones 3 and 4 roll about Z only, at a fifth of pitch. Pitch 10 gives a 2 degree target.
 		Vector3 a3 = new(0f, 0f, pitch * 0.2f);
 		Vector3 a4 = new(0f, 0f, pitch * 0.2f);
 		Vector3 a5 = new(0f, pitch * 0.1f, pitch * 0.1f);
 
-		// Each spineStep starts at Identity every physics tick, so this Slerp at 0.2 yields one
-		// fifth of the target rotation, not an ease that builds up over frames. For example, pitch
-		// 10 gives a0.X = 7.5 and a net tilt of 1.5 degrees about Right.
+		// Each spineStep keeps last tick's pose, so this Slerp at 0.2 moves a fifth of the way to
+		// the target every tick. For example, pitch 10 gives a0.X = 7.5, so the first tick tilts
+		// 1.5 degrees about Right.
 		spineStep0 = spineStep0.Slerp(Quaternion.Identity.Inverse()
 			* new Quaternion(Vector3.Right, Mathf.DegToRad(-a0.X))
 			* new Quaternion(Vector3.Up, Mathf.DegToRad(-a0.Y))
@@ -922,7 +920,7 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 		// Server death effects wait for the next idle frame. Skeleton and tween work therefore
 		// happens outside the damage callback that triggered OnDeath.
 		CallDeferred(MethodName.ApplyServerDeathEffectsDeferred);
-		RpcGruntDied();
+		Rpc(MethodName.RpcGruntDied);
     }
 
 	private void ApplyServerDeathEffectsDeferred()
@@ -999,7 +997,7 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 
 	private void MoveTo(Vector3 position, float yaw)
 	{
-		Teleport(position, Quaternion.Identity.Normalized());
+		Teleport(position, new Quaternion(Vector3.Up, yaw).Normalized());
 	}
 
 	public void AttackTarget(Node target)

@@ -197,6 +197,19 @@ public partial class Node : GodotObject
 
     public bool IsMultiplayerAuthority() => Multiplayer.GetUniqueId() == _multiplayerAuthority;
 
+    // No other peer is connected in the stand-in, so an RPC reaches no one; it runs on this peer
+    // only when its Rpc attribute sets CallLocal.
+    public Error Rpc(StringName method, params Variant[] args)
+    {
+        var rpc = GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(m => m.Name == method)?.GetCustomAttribute<RpcAttribute>();
+        if (rpc == null)
+            return Error.Failed;
+        if (rpc.CallLocal)
+            Call(method, args);
+        return Error.Ok;
+    }
+
     public Tween CreateTween()
     {
         var tween = new Tween(this);

@@ -107,7 +107,7 @@ public static class ReplayFile
         foreach (var player in players)
         {
             buffer.PutU32((uint)player.PeerId);
-            byte[] nameBytes = Encoding.UTF8.GetBytes(player.Name ?? $"Player_{player.PeerId}");
+            byte[] nameBytes = Utf8Prefix(player.Name ?? $"Player_{player.PeerId}", 255);
             buffer.PutU8((byte)Math.Min(nameBytes.Length, 255));
             if (nameBytes.Length > 0)
                 buffer.PutData(nameBytes);
@@ -583,7 +583,7 @@ public static class ReplayFile
         for (int i = 0; i < teamCount; i++)
             buffer.PutU16((ushort)Mathf.Clamp(snapshot.TeamScores[i], 0, 65535));
 
-        byte[] modeBytes = Encoding.UTF8.GetBytes(snapshot.ModeId ?? "");
+        byte[] modeBytes = Utf8Prefix(snapshot.ModeId ?? "", 255);
         buffer.PutU8((byte)Math.Min(modeBytes.Length, 255));
         if (modeBytes.Length > 0)
             buffer.PutData(modeBytes);
@@ -644,7 +644,7 @@ public static class ReplayFile
 
     private static void WriteString8(StreamPeerBuffer buffer, string value)
     {
-        byte[] bytes = Encoding.UTF8.GetBytes(value ?? "");
+        byte[] bytes = Utf8Prefix(value ?? "", 255);
         buffer.PutU8((byte)Math.Min(bytes.Length, 255));
         if (bytes.Length > 0)
             buffer.PutData(bytes);
@@ -652,10 +652,20 @@ public static class ReplayFile
 
     private static void WriteString16(StreamPeerBuffer buffer, string value)
     {
-        byte[] bytes = Encoding.UTF8.GetBytes(value ?? "");
+        byte[] bytes = Utf8Prefix(value ?? "", 65535);
         buffer.PutU16((ushort)Math.Min(bytes.Length, 65535));
         if (bytes.Length > 0)
             buffer.PutData(bytes);
+    }
+
+    // Only as many bytes as the length field holds are written, cut at a whole UTF-8 character.
+    private static byte[] Utf8Prefix(string value, int maxBytes)
+    {
+        byte[] bytes = Encoding.UTF8.GetBytes(value);
+        int length = Math.Min(bytes.Length, maxBytes);
+        while (length < bytes.Length && (bytes[length] & 0xC0) == 0x80)
+            length--;
+        return bytes[..length];
     }
 
     private static string ReadString8(FileAccess file)
