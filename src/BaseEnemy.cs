@@ -16,8 +16,8 @@ public partial class BaseEnemy : CharacterBody3D, IDamageable
     [Export] public float voiceVolumeDb = 0f;
     [Export] public float voiceUnitSize = 10f;
     [Export] public float voiceMaxDistance = 40f;
-    [Export] public Godot.Collections.Array<AudioStreamMp3> heyNames1 = new();
-    [Export] public Godot.Collections.Array<AudioStreamMp3> heyNames2 = new();
+    [Export] public Godot.Collections.Array<AudioStreamMP3> heyNames1 = new();
+    [Export] public Godot.Collections.Array<AudioStreamMP3> heyNames2 = new();
 
     // ── Inspector: appearance ───────────────────────────────────────────────
     [Export] public Color BaseColor = new(0.25f, 0.3f, 0.68f);

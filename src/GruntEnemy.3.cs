@@ -269,7 +269,7 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 	private bool TryPlayVoice(
 		string barkKey,
 		float cooldownSec,
-		Godot.Collections.Array<AudioStreamMp3> options,
+		Godot.Collections.Array<AudioStreamMP3> options,
 		float spokenSensitivity,
 		float replaySensitivity)
     {

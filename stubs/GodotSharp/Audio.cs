@@ -10,6 +10,10 @@ public partial class AudioStreamGenerator : AudioStream
 {
 }
 
+public partial class AudioStreamMP3 : AudioStream
+{
+}
+
 public partial class AudioStreamPlayer3D : Node3D
 {
     public AudioStream Stream { get; set; }

@@ -72,7 +72,7 @@ public class GruntEnemyTests
         var tree = TestScenes.Tree();
         tree.Root.AddChild(new Camera3D { Position = new Vector3(1, 2, 3) });
         var grunt = TestScenes.Grunt();
-        var line = new AudioStreamMp3();
+        var line = new AudioStreamMP3();
         grunt.heyNames1.Add(line);
         var voice = Spawn(tree, grunt).GetNode<AudioStreamPlayer3D>("Voice");
 
