@@ -110,7 +110,7 @@ public class GruntEnemyTests
     public void SaveStepWritesTheBaseThenEveryListedField()
     {
         var grunt = Spawn(TestScenes.Tree());
-        var source = File.ReadAllText(ProjectSettings.GlobalizePath("res://src/GruntEnemy.cs"));
+        var source = File.ReadAllText(ProjectSettings.GlobalizePath("res://src/GruntEnemy.Serialization.cs"));
         var listed = Regex.Matches(source, @"AddProperty\(PropertyName\.(\w+)").Select(m => m.Groups[1].Value);
 
         var expected = new[] { "Health", "MaxHealth", "IsDead", "IsDormant", "spawn_enabled" }.Concat(listed);
