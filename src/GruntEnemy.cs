@@ -932,29 +932,29 @@ public partial class GruntEnemy : BaseEnemy, IAnimatable, IWeaponBearer, IDamage
 
 		// _skeleton is dereferenced with !, so a grunt without a resolved SkeletonPath throws
 		// here.
-		var bone_0 = _skeleton!.FindBone("mixamorig_Leg_Left");
-		var bone_1 = _skeleton!.FindBone("mixamorig_Leg_Right");
-		var bone_2 = _skeleton!.FindBone("mixamorig_Foot_Left");
-		var bone_3 = _skeleton!.FindBone("mixamorig_Spine1");
-		var bone_4 = _skeleton!.FindBone("mixamorig_Spine2");
-		var bone_5 = _skeleton!.FindBone("mixamorig_Shoulder_Left");
+		var leftLegBone = _skeleton!.FindBone("mixamorig_Leg_Left");
+		var rightLegBone = _skeleton!.FindBone("mixamorig_Leg_Right");
+		var leftFootBone = _skeleton!.FindBone("mixamorig_Foot_Left");
+		var spine1Bone = _skeleton!.FindBone("mixamorig_Spine1");
+		var spine2Bone = _skeleton!.FindBone("mixamorig_Spine2");
+		var leftShoulderBone = _skeleton!.FindBone("mixamorig_Shoulder_Left");
 
-		var phys_bones = GetNode<Node3D>("Model/GruntModel/Rig/Skeleton3D/Physical Bone Pelvis");
+		var pelvis = GetNode<Node3D>("Model/GruntModel/Rig/Skeleton3D/Physical Bone Pelvis");
 
 		// The six bones ease back to Identity in parallel over 0.2 s. Back/Out overshoots slightly
 		// before settling.
-		var tween_0 = _skeleton!.CreateTween().SetParallel();
-		tween_0.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(bone_0, val); }), _skeleton!.GetBonePoseRotation(bone_0), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
-		tween_0.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(bone_1, val); }), _skeleton!.GetBonePoseRotation(bone_1), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
-		tween_0.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(bone_2, val); }), _skeleton!.GetBonePoseRotation(bone_2), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
-		tween_0.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(bone_3, val); }), _skeleton!.GetBonePoseRotation(bone_3), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
-		tween_0.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(bone_4, val); }), _skeleton!.GetBonePoseRotation(bone_4), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
-		tween_0.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(bone_5, val); }), _skeleton!.GetBonePoseRotation(bone_5), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
+		var boneTween = _skeleton!.CreateTween().SetParallel();
+		boneTween.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(leftLegBone, val); }), _skeleton!.GetBonePoseRotation(leftLegBone), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
+		boneTween.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(rightLegBone, val); }), _skeleton!.GetBonePoseRotation(rightLegBone), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
+		boneTween.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(leftFootBone, val); }), _skeleton!.GetBonePoseRotation(leftFootBone), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
+		boneTween.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(spine1Bone, val); }), _skeleton!.GetBonePoseRotation(spine1Bone), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
+		boneTween.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(spine2Bone, val); }), _skeleton!.GetBonePoseRotation(spine2Bone), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
+		boneTween.TweenMethod(Callable.From<Quaternion>((val) => { _skeleton!.SetBonePoseRotation(leftShoulderBone, val); }), _skeleton!.GetBonePoseRotation(leftShoulderBone), Quaternion.Identity, 0.2f).SetTrans(Tween.TransitionType.Back).SetEase(Tween.EaseType.Out);
 
 		// The pelvis is unfrozen only when the node really is a PhysicalBone3D. Any other node
 		// type leaves it untouched.
-		if (phys_bones is PhysicalBone3D p_bone)
-			p_bone.Freeze = false;
+		if (pelvis is PhysicalBone3D physicalPelvis)
+			physicalPelvis.Freeze = false;
 
 		// DeathStart runs 300 ms after the deferred call, 100 ms after the 0.2 s bone tween has
 		// finished.
