@@ -239,8 +239,7 @@ public class AimAssistSystem
 
         // A Godot camera looks along -Z. A dot product under 0.15 rejects targets more than about
         // 81 degrees off forward.
-        Vector3 cameraForward = _camera.GlobalTransform.Basis.Z;
-        Vector3 forward = -cameraForward;
+        Vector3 forward = -_camera.GlobalTransform.Basis.Z;
         float forwardDot = toTarget.Normalized().Dot(forward);
         if (forwardDot < 0.15f) return;
 
