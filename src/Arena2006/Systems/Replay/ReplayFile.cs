@@ -108,7 +108,7 @@ public static class ReplayFile
         {
             buffer.PutU32((uint)player.PeerId);
             byte[] nameBytes = Utf8Prefix(player.Name ?? $"Player_{player.PeerId}", 255);
-            buffer.PutU8((byte)Math.Min(nameBytes.Length, 255));
+            buffer.PutU8((byte)nameBytes.Length);
             if (nameBytes.Length > 0)
                 buffer.PutData(nameBytes);
             buffer.Put8((sbyte)player.TeamId);
@@ -584,7 +584,7 @@ public static class ReplayFile
             buffer.PutU16((ushort)Mathf.Clamp(snapshot.TeamScores[i], 0, 65535));
 
         byte[] modeBytes = Utf8Prefix(snapshot.ModeId ?? "", 255);
-        buffer.PutU8((byte)Math.Min(modeBytes.Length, 255));
+        buffer.PutU8((byte)modeBytes.Length);
         if (modeBytes.Length > 0)
             buffer.PutData(modeBytes);
 
@@ -645,7 +645,7 @@ public static class ReplayFile
     private static void WriteString8(StreamPeerBuffer buffer, string value)
     {
         byte[] bytes = Utf8Prefix(value ?? "", 255);
-        buffer.PutU8((byte)Math.Min(bytes.Length, 255));
+        buffer.PutU8((byte)bytes.Length);
         if (bytes.Length > 0)
             buffer.PutData(bytes);
     }
@@ -653,7 +653,7 @@ public static class ReplayFile
     private static void WriteString16(StreamPeerBuffer buffer, string value)
     {
         byte[] bytes = Utf8Prefix(value ?? "", 65535);
-        buffer.PutU16((ushort)Math.Min(bytes.Length, 65535));
+        buffer.PutU16((ushort)bytes.Length);
         if (bytes.Length > 0)
             buffer.PutData(bytes);
     }
